@@ -18,13 +18,14 @@ namespace Updater.Tests
         public void UpdateReplacesPackageFolderAndStartsGame(bool oldInstall)
         {
             string work = Directory.CreateTempSubdirectory("updater-").FullName;
+            string package = Path.Combine(work, @".\kasanova");
             string game = Path.Combine(work, @".\Kasanova.exe");
             File.WriteAllText(game, "#!/bin/sh\necho ran > marker\n");
             File.SetUnixFileMode(game, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
             if (oldInstall)
             {
-                Directory.CreateDirectory(Path.Combine(work, @".\kasanova"));
-                File.WriteAllText(Path.Combine(work, @".\kasanova", "stale.txt"), "old");
+                Directory.CreateDirectory(package);
+                File.WriteAllText(Path.Combine(package, "stale.txt"), "old");
             }
 
             MemoryStream zip = new MemoryStream();
@@ -58,9 +59,9 @@ namespace Updater.Tests
             server.Stop();
 
             Assert.Equal(0, updater.ExitCode);
-            Assert.Equal("hello", File.ReadAllText(Path.Combine(work, @".\kasanova", "readme.txt")));
-            Assert.Equal("42", File.ReadAllText(Path.Combine(work, @".\kasanova", "data", "level.dat")));
-            Assert.False(File.Exists(Path.Combine(work, @".\kasanova", "stale.txt")));
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(package, "readme.txt")));
+            Assert.Equal("42", File.ReadAllText(Path.Combine(package, "data", "level.dat")));
+            Assert.False(File.Exists(Path.Combine(package, "stale.txt")));
             Assert.False(File.Exists(Path.Combine(work, @".\kasanova.zip")));
             Assert.Equal("ran\n", File.ReadAllText(Path.Combine(work, "marker")));
             foreach (string message in new[] { "Remove Problems done", "Downloaded files", "Folder Extracted", "Starting process", "Later Fatso" })
