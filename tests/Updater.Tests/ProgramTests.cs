@@ -4,7 +4,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -39,8 +38,9 @@ namespace Updater.Tests
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
+            string prefix = "http://127.0.0.1:" + port + "/";
             HttpListener server = new HttpListener();
-            server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            server.Prefixes.Add(prefix);
             server.Start();
             Task.Run(() =>
             {
@@ -51,7 +51,7 @@ namespace Updater.Tests
 
             ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Updater.dll"));
             start.WorkingDirectory = work;
-            start.Environment["PACKAGE_URL"] = "http://127.0.0.1:" + port + "/package.zip";
+            start.Environment["PACKAGE_URL"] = prefix + "package.zip";
             start.RedirectStandardOutput = true;
             Process updater = Process.Start(start);
             string output = updater.StandardOutput.ReadToEnd();
