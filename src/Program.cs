@@ -43,8 +43,10 @@ namespace Updater
         }
         public static void download()
         {
-            WebClient webClient = new WebClient();
-            webClient.DownloadFile(new Uri(Environment.GetEnvironmentVariable("PACKAGE_URL") ?? "https://downloads.example/files/package.zip"), @".\kasanova.zip");
+            using (WebClient webClient = new WebClient())
+            {
+                webClient.DownloadFile(new Uri(Environment.GetEnvironmentVariable("PACKAGE_URL") ?? "https://downloads.example/files/package.zip"), @".\kasanova.zip");
+            }
             Thread.Sleep(8000);
             Console.WriteLine("Downloaded files");
         }
